@@ -54,7 +54,7 @@ namespace Elrevia.Data.Explorer
             }
         }
 
-        internal TVNodeType NodeType
+        internal TVNodeType DataType
         {
             get
             {
@@ -78,7 +78,7 @@ namespace Elrevia.Data.Explorer
             }
         }
 
-        internal string ObjectName
+        internal string Name
         {
             get
             {
@@ -90,7 +90,7 @@ namespace Elrevia.Data.Explorer
             }
         }
 
-        internal string ParentName
+        internal string Schema
         {
             get
             {
@@ -105,7 +105,7 @@ namespace Elrevia.Data.Explorer
         public TVData(ContextMenu aContextMenu, TVNodeType aNodeType, BdpConnection aConnection, TreeNode aNode)
         {
             contextMenu = aContextMenu;
-            NodeType = aNodeType;
+            DataType = aNodeType;
             // Goes through the property, not the field, so the state-change handler is attached.
             Connection = aConnection;
             node = aNode;

@@ -1,4 +1,3 @@
-using VSDesigner.VSDesignerDatatools;
 using System.Data.Design;
 using Elrevia.Data.Design;
 

@@ -1,0 +1,47 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Elrevia.Data.Common;
+using Elrevia.Data.Design;
+
+namespace Elrevia.Data.Explorer
+{
+	/// <summary>
+	/// Main window: the explorer on the left, three Parent levels below the form, and the workspace tabs on the right.
+	/// </summary>
+	public class DataExplore : Form
+	{
+		private SplitContainer splitContainer;
+		private DataExplorerControl explorer;
+		private TabControl tabControl;
+
+		public DataExplore()
+		{
+			this.Text = BdpResources.GetString("Explorer.Caption");
+			this.ClientSize = new Size(900, 600);
+			this.splitContainer = new SplitContainer();
+			this.splitContainer.Dock = DockStyle.Fill;
+			this.tabControl = new TabControl();
+			this.tabControl.Dock = DockStyle.Fill;
+			this.explorer = new DataExplorerControl();
+			this.explorer.Dock = DockStyle.Fill;
+			this.splitContainer.Panel1.Controls.Add(this.explorer);
+			this.splitContainer.Panel2.Controls.Add(this.tabControl);
+			this.Controls.Add(this.splitContainer);
+			this.splitContainer.SplitterDistance = 280;
+			// The explorer listens for ConnectionsChanged, which the load raises; that adds the BDP root.
+			BdpConnectionManager.Load();
+		}
+
+		public TabControl GetTabControl()
+		{
+			return this.tabControl;
+		}
+
+		[STAThread]
+		static void Main()
+		{
+			Application.Run(new DataExplore());
+		}
+	}
+}
