@@ -60,6 +60,8 @@ namespace Elrevia.Data.Provider
 			builder.Database = BdpMetaDataHelper.GetValueForKey(connectionString, "database") ?? "";
 			builder.UserID = BdpMetaDataHelper.GetValueForKey(connectionString, "username") ?? "";
 			builder.Password = BdpMetaDataHelper.GetValueForKey(connectionString, "password") ?? "";
+			// Every open reaches the server, so a database that has gone is reported.
+			builder.Pooling = false;
 			connection = new MySqlConnection(builder.ConnectionString);
 			connection.StateChange += delegate(object sender, StateChangeEventArgs e)
 			{

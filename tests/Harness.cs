@@ -20,6 +20,7 @@ namespace Elrevia.Data.Explorer.Tests
 		public const string CopyDatabase = "explorer_copy";
 		public const string Login = "hostname=localhost;username=explorer;password=explorer;";
 		public readonly string Folder = Path.Combine(Path.GetTempPath(), "explorer-" + Guid.NewGuid().ToString("N"));
+		static ArrayList timers = new ArrayList();
 		public DataExplore Form;
 		public DataExplorerControl Explorer;
 		public TreeView Tree;
@@ -146,6 +147,16 @@ namespace Elrevia.Data.Explorer.Tests
 			return node;
 		}
 
+		/// <summary>
+		/// The texts of the children of the node at the path, after expanding it.
+		/// </summary>
+		public string[] Children(params string[] path)
+		{
+			TreeNode node = Node(path);
+			node.Expand();
+			return Texts(node);
+		}
+
 		public static string[] Texts(TreeNode node)
 		{
 			ArrayList texts = new ArrayList();
@@ -175,6 +186,7 @@ namespace Elrevia.Data.Explorer.Tests
 		public static void Answer(string typeName, Action<Form> answer)
 		{
 			Timer timer = new Timer();
+			timers.Add(timer);
 			timer.Interval = 50;
 			timer.Tick += delegate
 			{
@@ -221,6 +233,9 @@ namespace Elrevia.Data.Explorer.Tests
 
 		public void Dispose()
 		{
+			foreach (Timer timer in timers)
+				timer.Dispose();
+			timers.Clear();
 			if (Form != null)
 			{
 				Form.Close();
