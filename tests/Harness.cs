@@ -91,6 +91,26 @@ namespace Elrevia.Data.Explorer.Tests
 			return this;
 		}
 
+		/// <summary>
+		/// Closes the main window and starts it again on the same files.
+		/// </summary>
+		public Harness Restart()
+		{
+			Form.Close();
+			Form.Dispose();
+			return Start();
+		}
+
+		/// <summary>
+		/// Clicks the button with that text on the form.
+		/// </summary>
+		public static void Press(Form form, string text)
+		{
+			foreach (Control control in form.Controls)
+				if (control is Button && control.Text == text)
+					((Button)control).PerformClick();
+		}
+
 		public TabControl Tabs
 		{
 			get { return Form.GetTabControl(); }
