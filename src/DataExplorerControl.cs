@@ -1887,10 +1887,11 @@ namespace Elrevia.Data.Explorer
                             dropper.DropObject(ObjectType.Table, tableName, "");
                         }
                         int index = this.treeView.SelectedNode.Index;
-                        this.fillTables(this.treeView.SelectedNode.Parent, TableType.Tables);
+                        TreeNode tablesNode = this.treeView.SelectedNode.Parent;
+                        this.fillTables(tablesNode, TableType.Tables);
                         if (index > 0)
                         {
-                            this.treeView.SelectedNode = this.treeView.SelectedNode.Nodes[index - 1];
+                            this.treeView.SelectedNode = tablesNode.Nodes[index - 1];
                         }
 
                         if (this.events == null)
