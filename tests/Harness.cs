@@ -137,7 +137,12 @@ namespace Elrevia.Data.Explorer.Tests
 
 		public static object Field(object target, string name)
 		{
-			return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
+			for (Type type = target.GetType(); ; type = type.BaseType)
+			{
+				FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+				if (field != null)
+					return field.GetValue(target);
+			}
 		}
 
 		public static object Call(object target, string name, params object[] args)
