@@ -52,6 +52,7 @@ namespace Elrevia.Data.Explorer
 			typeColumn.MappingName = "DataType";
 			typeColumn.HeaderText = "Type";
 			typeColumn.Width = 100;
+			typeColumn.NullText = "";
 			typeColumn.m_Combo.Items.AddRange(typeNames);
 			style.GridColumnStyles.Add(typeColumn);
 			style.GridColumnStyles.Add(this.textColumn("Size", "Size", 60));
