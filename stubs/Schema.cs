@@ -258,8 +258,10 @@ namespace Elrevia.Data.Schema
 					text.Append(',').Append(row["Scale"]);
 				text.Append(')');
 			}
-			text.Append(!row.IsNull("AllowNull") && Convert.ToBoolean(row["AllowNull"]) ? " NULL" : " NOT NULL");
-			if (!row.IsNull("AutoIncrement") && Convert.ToBoolean(row["AutoIncrement"]))
+			// An auto-increment column never allows null.
+			bool autoIncrement = !row.IsNull("AutoIncrement") && Convert.ToBoolean(row["AutoIncrement"]);
+			text.Append(!autoIncrement && !row.IsNull("AllowNull") && Convert.ToBoolean(row["AllowNull"]) ? " NULL" : " NOT NULL");
+			if (autoIncrement)
 				text.Append(newColumn ? " AUTO_INCREMENT PRIMARY KEY" : " AUTO_INCREMENT");
 			return text.ToString();
 		}

@@ -183,5 +183,50 @@ namespace Elrevia.Data.Explorer.Tests
 				Assert.Empty(h.Tabs.TabPages);
 			}
 		}
+
+		[Fact]
+		public void AllowNullAndAutoIncrementExcludeEachOther()
+		{
+			using (Harness h = new Harness().Start())
+			{
+				h.Click(h.Node("BDP Providers", "MySQL", "TestBdp", "Tables", "explorer_test.customers"), "menuItem3");
+				TableDesignControl designer = Designer(h);
+				DataGrid grid = (DataGrid)Harness.Find(designer, typeof(DataGrid));
+				CheckBox[] allowNull = new CheckBox[3], autoIncrement = new CheckBox[3];
+				for (int row = 0; row < 3; row++)
+				{
+					allowNull[row] = (CheckBox)Harness.Call(grid.TableStyles[0].GridColumnStyles[4], "getCheckBox", row);
+					autoIncrement[row] = (CheckBox)Harness.Call(grid.TableStyles[0].GridColumnStyles[5], "getCheckBox", row);
+				}
+				Assert.Equal(new[] { false, false, true }, new[] { allowNull[0].Checked, allowNull[1].Checked, allowNull[2].Checked });
+				ArrayList message = Harness.AnswerMessage(DialogResult.OK);
+				allowNull[0].CheckState = CheckState.Checked;
+				Assert.Equal(new object[] { BdpResources.GetString("TableDesign.Nullable") }, message.ToArray());
+				Assert.False(allowNull[0].Checked);
+				Assert.Equal(false, designer.dataTable1.Rows[0]["AllowNull"]);
+				autoIncrement[2].CheckState = CheckState.Checked;
+				Assert.False(allowNull[2].Checked);
+			}
+		}
+
+		[Fact]
+		public void TypeComboWritesOnlyACommittedChoice()
+		{
+			using (Harness h = new Harness().Start())
+			{
+				h.Click(h.Node("BDP Providers", "MySQL", "TestBdp", "Tables", "explorer_test.customers"), "menuItem3");
+				TableDesignControl designer = Designer(h);
+				DataGrid grid = (DataGrid)Harness.Find(designer, typeof(DataGrid));
+				DataGridComboBoxColumn column = (DataGridComboBoxColumn)grid.TableStyles[0].GridColumnStyles[1];
+				CurrencyManager rows = (CurrencyManager)designer.BindingContext[grid.DataSource, grid.DataMember];
+				ComboBox combo = (ComboBox)Harness.Field(column, "m_Combo");
+				combo.Text = "bigint";
+				Assert.Equal(true, Harness.Call(column, "Commit", rows, 0));
+				Assert.Equal("int", designer.dataTable1.Rows[0]["DataType"]);
+				Harness.Call(column, "OnCboSelectionChangeCommitted", combo, EventArgs.Empty);
+				Harness.Call(column, "Commit", rows, 0);
+				Assert.Equal("bigint", designer.dataTable1.Rows[0]["DataType"]);
+			}
+		}
 	}
 }
