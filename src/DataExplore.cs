@@ -21,7 +21,7 @@ namespace Elrevia.Data.Explorer
 			this.ClientSize = new Size(900, 600);
 			this.splitContainer = new SplitContainer();
 			this.splitContainer.Dock = DockStyle.Fill;
-			this.tabControl = new TabControl();
+			this.tabControl = new WorkspaceTabControl();
 			this.tabControl.Dock = DockStyle.Fill;
 			this.explorer = new DataExplorerControl();
 			this.explorer.Dock = DockStyle.Fill;
@@ -36,6 +36,19 @@ namespace Elrevia.Data.Explorer
 		public TabControl GetTabControl()
 		{
 			return this.tabControl;
+		}
+
+		/// <summary>
+		/// Mono moves the focus to the tab control while a focused page is being disposed, before the selected
+		/// index follows; entering then would read a page that is gone.
+		/// </summary>
+		private class WorkspaceTabControl : TabControl
+		{
+			protected override void OnEnter(EventArgs e)
+			{
+				if (this.SelectedIndex < this.TabCount)
+					base.OnEnter(e);
+			}
 		}
 
 		[STAThread]

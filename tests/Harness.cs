@@ -267,6 +267,7 @@ namespace Elrevia.Data.Explorer.Tests
 				Form.Dispose();
 			}
 			Directory.Delete(Folder, true);
+			Registry.CurrentUser.CreateSubKey(@"Software\Elrevia\BDS\5.0\ElreviaDataExplorer").DeleteValue("CustomAssembly", false);
 		}
 	}
 }

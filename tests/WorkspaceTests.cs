@@ -177,6 +177,7 @@ namespace Elrevia.Data.Explorer.Tests
 				h.Tabs.ContextMenu.MenuItems[0].PerformClick();
 				Assert.Equal(new[] { Prefix + "explorer_test.orders" }, TabTexts(h));
 				Control grid = Harness.Find(h.Tabs.SelectedTab, typeof(DataGrid));
+				grid.Focus();
 				Message message = Message.Create(grid.Handle, 0x100, (IntPtr)Keys.F4, IntPtr.Zero);
 				MethodInfo processCmdKey = typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance);
 				Assert.True((bool)processCmdKey.Invoke(grid, new object[] { message, Keys.Control | Keys.F4 }));
