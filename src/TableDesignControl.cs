@@ -112,6 +112,27 @@ namespace Elrevia.Data.Explorer
 			}
 		}
 
+		/// <summary>
+		/// The name as the explorer's tree shows the new table, so that dropping it closes this page.
+		/// </summary>
+		private string shownName(string name)
+		{
+			ISQLMetaData metaData = this.connection.GetMetaData();
+			foreach (DataRow row in metaData.GetTables("", TableType.Tables).Rows)
+			{
+				if (row["TableName"].ToString() == name)
+				{
+					metaData.SetProperty(MetaDataProps.SCHEMANAME, row["SchemaName"].ToString());
+					metaData.SetProperty(MetaDataProps.COLUMNNAME, name);
+					object quoting, shown;
+					metaData.GetProperty(MetaDataProps.QUOTEIDENT, out quoting);
+					metaData.GetProperty((bool)quoting ? MetaDataProps.TABLENAMEDELIM : MetaDataProps.TABLENAME, out shown);
+					return shown.ToString();
+				}
+			}
+			return name;
+		}
+
 		private void saveButton_Click(object sender, EventArgs e)
 		{
 			try
@@ -140,7 +161,7 @@ namespace Elrevia.Data.Explorer
 				{
 					this.tableName = name;
 					this.page.Text = BdpResources.GetString("Explorer.Control.TableDesign") + name;
-					this.events.PageNameChanged(this.page.Text, name);
+					this.events.PageNameChanged(this.page.Text, this.shownName(name));
 				}
 			}
 			catch (Exception ex)

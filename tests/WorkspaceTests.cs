@@ -118,6 +118,9 @@ namespace Elrevia.Data.Explorer.Tests
 				Assert.Equal("varchar(30)", Harness.Scalar(Harness.Database, "SELECT COLUMN_TYPE FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'books' AND COLUMN_NAME = 'title'"));
 				h.Click(tables, "menuItem2");
 				Assert.Equal(new[] { "Indices", "id", "title" }, h.Children("BDP Providers", "MySQL", "TestBdp", "Tables", "explorer_test.books"));
+				Harness.AnswerMessage(DialogResult.Yes);
+				h.Click(h.Node("BDP Providers", "MySQL", "TestBdp", "Tables", "explorer_test.books"), "menuItem4");
+				Assert.Empty(h.Tabs.TabPages);
 			}
 		}
 
