@@ -121,14 +121,7 @@ namespace Elrevia.Data.Explorer
 			foreach (DataRow row in metaData.GetTables("", TableType.Tables).Rows)
 			{
 				if (row["TableName"].ToString() == name)
-				{
-					metaData.SetProperty(MetaDataProps.SCHEMANAME, row["SchemaName"].ToString());
-					metaData.SetProperty(MetaDataProps.COLUMNNAME, name);
-					object quoting, shown;
-					metaData.GetProperty(MetaDataProps.QUOTEIDENT, out quoting);
-					metaData.GetProperty((bool)quoting ? MetaDataProps.TABLENAMEDELIM : MetaDataProps.TABLENAME, out shown);
-					return shown.ToString();
-				}
+					return BdpMetaDataHelper.GetQuotedName(metaData, metaData, row["SchemaName"].ToString(), name);
 			}
 			return name;
 		}
