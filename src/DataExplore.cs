@@ -40,7 +40,8 @@ namespace Elrevia.Data.Explorer
 
 		/// <summary>
 		/// Mono moves the focus to the tab control while a focused page is being disposed, before the selected
-		/// index follows; entering then would read a page that is gone.
+		/// index follows; entering then would read a page that is gone. When the removed page was not the last,
+		/// Mono keeps the selected index on the page that takes its place but leaves that page hidden.
 		/// </summary>
 		private class WorkspaceTabControl : TabControl
 		{
@@ -48,6 +49,27 @@ namespace Elrevia.Data.Explorer
 			{
 				if (this.SelectedIndex < this.TabCount)
 					base.OnEnter(e);
+			}
+
+			protected override Control.ControlCollection CreateControlsInstance()
+			{
+				return new PageCollection(this);
+			}
+
+			private class PageCollection : TabControl.ControlCollection
+			{
+				public PageCollection(TabControl owner) : base(owner)
+				{
+				}
+
+				public override void Remove(Control value)
+				{
+					base.Remove(value);
+					// TabPage hides its own Visible setter, so the control's one is called.
+					Control selected = ((TabControl)this.Owner).SelectedTab;
+					if (selected != null)
+						selected.Visible = true;
+				}
 			}
 		}
 

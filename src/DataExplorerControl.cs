@@ -25,8 +25,9 @@ namespace Elrevia.Data.Explorer
     {
         private System.Windows.Forms.TreeView treeView;
         /// <summary>
-        /// Left-button click count from the last MouseDown. A value of 2 or more cancels the next
-        /// expand or collapse, so a double click opens the object instead of toggling the node.
+        /// Left-button click count from the last MouseDown, until the left button is released. A
+        /// value of 2 or more cancels the next expand or collapse, so a double click opens the
+        /// object instead of toggling the node.
         /// </summary>
         private int clicks;
         private System.Windows.Forms.ContextMenu cmRoot;
@@ -755,7 +756,7 @@ namespace Elrevia.Data.Explorer
         {
             string connStr = mgr.GetConnectionString(connectionNode.Text);
             BdpConnection con = new BdpConnection(connStr);
-            closeConnection(con);
+            closeConnection((BdpConnection) ((TVData) connectionNode.Tag).Connection);
             connectionNode.Collapse();
             connectionNode.Nodes.Clear();
             connectionNode.Nodes.Add("connection");
@@ -1021,6 +1022,8 @@ namespace Elrevia.Data.Explorer
 
         private void treeView_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
         {
+            if (e.Button == System.Windows.Forms.MouseButtons.Left)
+                this.clicks = 0;
             if (e.Button == System.Windows.Forms.MouseButtons.Right)
             {
                 System.Windows.Forms.TreeNode tn = treeView.GetNodeAt(e.X, e.Y);
@@ -2013,12 +2016,14 @@ namespace Elrevia.Data.Explorer
             }
         /// <summary>
         /// The destination is the grandparent of the selected table, which is its connection. The
-        /// source is read with TableDirect by the copied name on the source connection. Menu states
-        /// are reset whether or not the copy succeeded.
+        /// source is read with TableDirect by the copied name on the source connection. An empty
+        /// name pastes nothing. Menu states are reset whether or not the copy succeeded.
         /// </summary>
         private void miTablePaste()
         {
             String destinationTable = promptForTableName();
+            if (destinationTable.Length == 0)
+                return;
             BdpConnection conDest = (BdpConnection) ((TVData) this.treeView.SelectedNode.Parent.Parent.Tag).Connection;
             try
             {
@@ -2051,8 +2056,7 @@ namespace Elrevia.Data.Explorer
             NewTableNameDlg dlg = new NewTableNameDlg();
             do
             {
-                if (dlg.ShowDialog(this) == DialogResult.OK)
-                    name = dlg.GetName();
+                name = (dlg.ShowDialog(this) == DialogResult.OK) ? dlg.GetName() : "";
                 if (name.Length > 0 && !System.Char.IsLetter(name[0]))
                     DEUtils.ShowMessage(BdpResources.GetString("Explorer.TableNameInvalid"));
             }

@@ -71,9 +71,9 @@ namespace Elrevia.Data.Explorer
 		}
 
 		/// <summary>
-		/// Relabels the first page recorded with an empty object name. The entry must be removed
-		/// and the loop left at once, because changing a Hashtable invalidates its enumerator. It
-		/// is re-added after the loop.
+		/// Relabels the page titled PageName that is recorded with an empty object name. The entry
+		/// must be removed and the loop left at once, because changing a Hashtable invalidates its
+		/// enumerator. It is re-added after the loop.
 		/// </summary>
 		public void PageNameChanged(string PageName, string ObjectName)
 		{
@@ -82,7 +82,8 @@ namespace Elrevia.Data.Explorer
 			while(pageArrayItemsCollect.MoveNext())
 			{
                 if (pageArrayItemsCollect.Value != null && 
-					pageArrayItemsCollect.Value.ToString() == "")
+					pageArrayItemsCollect.Value.ToString() == "" &&
+					((TabPage)pageArrayItemsCollect.Key).Text == PageName)
 				{
 					NullKey = pageArrayItemsCollect.Key;
 					m_pageArray.Remove(pageArrayItemsCollect.Key);

@@ -222,8 +222,8 @@ namespace Elrevia.Data.Explorer
 				DataRow dr = null;
 				// Rows not yet in the table, or deleted ones, have no stored value; column type 4
 				// then starts checked.
-				if ( rowNum < ((DataSet)m_DataGrid.DataSource).Tables[0].Rows.Count )
-					dr = ((DataSet)m_DataGrid.DataSource).Tables[0].Rows[rowNum];
+				if ( rowNum < ((DataSet)m_DataGrid.DataSource).Tables[0].DefaultView.Count )
+					dr = ((DataSet)m_DataGrid.DataSource).Tables[0].DefaultView[rowNum].Row;
 								
 				if ( dr != null && dr.RowState == DataRowState.Deleted )
 					dr = null;
@@ -311,9 +311,9 @@ namespace Elrevia.Data.Explorer
 						}
 						// Assumes the check box sits three parents below the table design control.
 						TableDesignControl tdc = (TableDesignControl)((CheckBox)sender).Parent.Parent.Parent;
-						if ( tdc.dataTable1.Rows.Count > i )
+						if ( tdc.dataTable1.DefaultView.Count > i )
 						{
-							tdc.dataTable1.Rows[i][4] = ((CheckBox)sender).Checked;
+							tdc.dataTable1.DefaultView[i].Row[4] = ((CheckBox)sender).Checked;
 						}
 					}
 					base.ColumnStartedEditing ((CheckBox)sender);

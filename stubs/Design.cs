@@ -279,6 +279,11 @@ namespace Elrevia.Data.Design
 		{
 			if (nameBox.Text.Trim() == "" || providerBox.SelectedItem == null)
 				return;
+			if (collection.IndexOfConnectionName(nameBox.Text.Trim()) >= 0)
+			{
+				MessageBox.Show(this, BdpResources.GetString("Explorer.Control.DuplicateConnection"), BdpResources.GetString("Explorer.Caption"));
+				return;
+			}
 			connectionString = new BdpConnectionString();
 			connectionString.Name = nameBox.Text.Trim();
 			connectionString.Provider = providerBox.SelectedItem.ToString();

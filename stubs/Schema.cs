@@ -267,14 +267,13 @@ namespace Elrevia.Data.Schema
 		}
 
 		/// <summary>
-		/// CREATE TABLE when every row is new; otherwise one ALTER TABLE a column that was added, changed or deleted.
-		/// Rows without a column name are left out.
+		/// CREATE TABLE when every row is new; otherwise one ALTER TABLE with a clause for each column that was added,
+		/// changed or deleted, so that the server applies all of them or none. Rows without a column name are left out.
 		/// </summary>
 		public string[] GetDDL(ObjectType type, string name, string owner, DataTable columns)
 		{
 			string table = QualifiedName(name);
-			ArrayList statements = new ArrayList();
-			ArrayList definitions = new ArrayList();
+			ArrayList clauses = new ArrayList();
 			bool create = true;
 			foreach (DataRow row in columns.Rows)
 				create &= row.RowState == DataRowState.Added || row.RowState == DataRowState.Detached;
@@ -282,21 +281,22 @@ namespace Elrevia.Data.Schema
 			{
 				if (row.RowState == DataRowState.Deleted)
 				{
-					statements.Add("ALTER TABLE " + table + " DROP COLUMN " + Quote(Convert.ToString(row["ColumnName", DataRowVersion.Original])));
+					clauses.Add("DROP COLUMN " + Quote(Convert.ToString(row["ColumnName", DataRowVersion.Original])));
 					continue;
 				}
 				if (Convert.ToString(row["ColumnName"]).Trim() == "")
 					continue;
 				if (create)
-					definitions.Add(ColumnDefinition(row, true));
+					clauses.Add(ColumnDefinition(row, true));
 				else if (row.RowState == DataRowState.Added)
-					statements.Add("ALTER TABLE " + table + " ADD COLUMN " + ColumnDefinition(row, true));
+					clauses.Add("ADD COLUMN " + ColumnDefinition(row, true));
 				else if (row.RowState == DataRowState.Modified)
-					statements.Add("ALTER TABLE " + table + " CHANGE COLUMN " + Quote(Convert.ToString(row["ColumnName", DataRowVersion.Original])) + " " + ColumnDefinition(row, false));
+					clauses.Add("CHANGE COLUMN " + Quote(Convert.ToString(row["ColumnName", DataRowVersion.Original])) + " " + ColumnDefinition(row, false));
 			}
+			string joined = String.Join(", ", (string[])clauses.ToArray(typeof(string)));
 			if (create)
-				statements.Add("CREATE TABLE " + table + " (" + String.Join(", ", (string[])definitions.ToArray(typeof(string))) + ")");
-			return (string[])statements.ToArray(typeof(string));
+				return new string[] { "CREATE TABLE " + table + " (" + joined + ")" };
+			return clauses.Count == 0 ? new string[0] : new string[] { "ALTER TABLE " + table + " " + joined };
 		}
 	}
 }

@@ -14,6 +14,9 @@ namespace Elrevia.Data.Explorer.Tests
 			{
 				TreeNode connection = h.Node("BDP Providers", "MySQL", "TestBdp");
 				Assert.Equal(9, connection.ImageIndex);
+				MouseEventArgs doubleClick = new MouseEventArgs(MouseButtons.Left, 2, h.Tree.Width - 5, h.Tree.Height - 5, 0);
+				Harness.Call(h.Tree, "OnMouseDown", doubleClick);
+				Harness.Call(h.Tree, "OnMouseUp", doubleClick);
 				Assert.Equal(new[] { "Tables", "Views", "Procedures", "Functions" }, h.Children("BDP Providers", "MySQL", "TestBdp"));
 				Assert.Equal(new[] { "explorer_test.customers", "explorer_test.orders" }, h.Children("BDP Providers", "MySQL", "TestBdp", "Tables"));
 				Assert.Equal(0, connection.ImageIndex);

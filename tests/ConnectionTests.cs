@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
+using System.Data;
 using System.IO;
 using System.Windows.Forms;
 using Elrevia.Data.Common;
 using Elrevia.Data.Design;
+using Elrevia.Data.Provider;
 using Xunit;
 
 namespace Elrevia.Data.Explorer.Tests
@@ -65,8 +67,18 @@ namespace Elrevia.Data.Explorer.Tests
 			using (Harness h = new Harness().Start())
 			{
 				AddConnection(h, h.Node("BDP Providers", "MySQL"), "NewBdp");
+				ArrayList message = new ArrayList();
+				Harness.Answer("MessageBoxForm", delegate(Form box)
+				{
+					message.Add(Harness.Field(box, "msgbox_text"));
+					box.DialogResult = DialogResult.OK;
+					Harness.Answer("BdpAddConnectionForm", delegate(Form form) { Harness.Press(form, "Cancel"); });
+				});
+				AddConnection(h, h.Node("BDP Providers", "MySQL"), "newbdp");
+				Assert.Equal(new object[] { BdpResources.GetString("Explorer.Control.DuplicateConnection") }, message.ToArray());
 				Assert.Equal(new[] { "TestBdp", "CopyBdp", "NewBdp" }, Harness.Texts(h.Node("BDP Providers", "MySQL")));
 				Assert.Contains("Name=\"NewBdp\" Provider=\"MySQL\"", File.ReadAllText(h.File("bdp.xml")));
+				Assert.DoesNotContain("newbdp", File.ReadAllText(h.File("bdp.xml")));
 				Assert.Equal(new[] { "TestBdp", "CopyBdp", "NewBdp" }, h.Restart().Children("BDP Providers", "MySQL"));
 			}
 		}
@@ -79,7 +91,9 @@ namespace Elrevia.Data.Explorer.Tests
 				Harness.Sql(Harness.CopyDatabase, "CREATE TABLE copied (id INT)");
 				TreeNode connection = h.Node("Dbx Providers", "MYSQL", "TESTDBX");
 				h.Children("Dbx Providers", "MYSQL", "TESTDBX", "Tables");
+				BdpConnection old = (BdpConnection)Harness.Field(connection.Tag, "connection");
 				Modify(h, connection, "Database", Harness.CopyDatabase, "OK");
+				Assert.Equal(ConnectionState.Closed, old.State);
 				Assert.Contains("Database=" + Harness.CopyDatabase, File.ReadAllText(h.File("dbxconnections.ini")));
 				Assert.Equal(3, Directory.GetFiles(h.Folder).Length);
 				Assert.Equal(new[] { "`explorer_copy`.`copied`" }, h.Children("Dbx Providers", "MYSQL", "TESTDBX", "Tables"));

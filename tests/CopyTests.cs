@@ -67,9 +67,27 @@ namespace Elrevia.Data.Explorer.Tests
 				h.Click(orders, "menuItemPaste");
 				Assert.Equal(3L, Count(Harness.Database, "orders_copy"));
 				h.Click(orders, "menuItemCopy");
-				AnswerName("never", "Cancel");
-				Harness.AnswerMessage(DialogResult.OK);
+				ArrayList messages = new ArrayList();
+				Harness.Answer("NewTableNameDlg", delegate(Form form)
+				{
+					Harness.Find(form, typeof(TextBox)).Text = "1never";
+					Harness.Answer("MessageBoxForm", delegate(Form invalid)
+					{
+						messages.Add(Harness.Field(invalid, "msgbox_text"));
+						invalid.DialogResult = DialogResult.OK;
+						AnswerName("never", "Cancel");
+						// Only reached when the Cancel did not end the paste quietly; a valid name then ends the prompt.
+						Harness.Answer("MessageBoxForm", delegate(Form other)
+						{
+							messages.Add(Harness.Field(other, "msgbox_text"));
+							other.DialogResult = DialogResult.OK;
+							AnswerName("never", "OK");
+						});
+					});
+					Harness.Press(form, "OK");
+				});
 				h.Click(orders, "menuItemPaste");
+				Assert.Equal(new object[] { BdpResources.GetString("Explorer.TableNameInvalid") }, messages.ToArray());
 				Assert.Equal(0L, Convert.ToInt64(Harness.Scalar(Harness.Database, "SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_NAME = 'never'")));
 			}
 		}

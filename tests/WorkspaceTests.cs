@@ -124,6 +124,41 @@ namespace Elrevia.Data.Explorer.Tests
 			}
 		}
 
+		static void SaveNew(Harness h, TabPage page, string name)
+		{
+			h.Tabs.SelectedTab = page;
+			Designer(h).dataTable1.Rows.Add("id", "int", null, null, false, false);
+			Harness.Answer("NewTableNameDlg", delegate(Form form)
+			{
+				Harness.Find(form, typeof(TextBox)).Text = name;
+				Harness.Press(form, "OK");
+			});
+			Save(Designer(h));
+		}
+
+		[Fact]
+		public void TwoNewTableDesignersKeepTheNamesTheyWereSavedUnder()
+		{
+			using (Harness h = new Harness().Start())
+			{
+				h.Click(h.Node("BDP Providers", "MySQL", "TestBdp", "Tables"), "menuItemNewTable");
+				h.Click(h.Node("BDP Providers", "MySQL", "CopyBdp", "Tables"), "menuItemNewTable");
+				ArrayList unnamed = new ArrayList();
+				foreach (DictionaryEntry entry in (Hashtable)Harness.Field(Harness.Field(Designer(h), "events"), "m_pageArray"))
+					unnamed.Add(entry.Key);
+				// The page the record lists last is saved first, so relabelling the first unnamed page is wrong.
+				TabPage gadgets = (TabPage)unnamed[1], widgets = (TabPage)unnamed[0];
+				string connection = gadgets.Text.Substring(gadgets.Text.IndexOf(": ") + 2);
+				SaveNew(h, gadgets, "gadgets");
+				SaveNew(h, widgets, "widgets");
+				TreeNode tables = h.Node("BDP Providers", "MySQL", connection, "Tables");
+				h.Click(tables, "menuItem2");
+				Harness.AnswerMessage(DialogResult.Yes);
+				h.Click(h.Node("BDP Providers", "MySQL", connection, "Tables", (connection == "TestBdp" ? Harness.Database : Harness.CopyDatabase) + ".gadgets"), "menuItem4");
+				Assert.Equal(new[] { "Table Design: widgets" }, TabTexts(h));
+			}
+		}
+
 		[Fact]
 		public void AlterTableAddsChangesAndDeletesColumns()
 		{
@@ -133,13 +168,26 @@ namespace Elrevia.Data.Explorer.Tests
 				h.Click(customers, "menuItem3");
 				TableDesignControl designer = Designer(h);
 				Assert.Equal(3, designer.dataTable1.Rows.Count);
+				DataGrid grid = (DataGrid)Harness.Find(designer, typeof(DataGrid));
 				designer.dataTable1.Rows[2]["ColumnName"] = "town";
 				designer.dataTable1.Rows[2]["Size"] = 60;
+				grid.CurrentRowIndex = 1;
 				designer.dataTable1.Rows[1].Delete();
-				designer.dataTable1.Rows.Add("email", "varchar", 80, null, true, false);
+				designer.dataTable1.Rows.Add("email", null, 80, null, true, false);
+				designer.dataTable1.Rows.Add("phone", "varchar", 20, null, false, false);
+				// Grid rows are id, town, email, phone; the deleted row stays in the table until Save.
+				Assert.False(((CheckBox)Harness.Call(grid.TableStyles[0].GridColumnStyles[4], "getCheckBox", 3)).Checked);
+				((CheckBox)Harness.Call(grid.TableStyles[0].GridColumnStyles[4], "getCheckBox", 1)).CheckState = CheckState.Unchecked;
+				Harness.Sql(Harness.Database, "UPDATE customers SET city = 'Paris' WHERE city IS NULL");
+				ArrayList message = Harness.AnswerMessage(DialogResult.OK);
+				Save(designer);
+				Assert.Single(message);
+				Assert.Equal(new[] { "Indices", "id", "name", "city" }, h.Children("BDP Providers", "MySQL", "TestBdp", "Tables", "explorer_test.customers"));
+				designer.dataTable1.Rows[3]["DataType"] = "varchar";
 				Save(designer);
 				h.Click(customers, "miTableRefresh");
-				Assert.Equal(new[] { "Indices", "id", "town", "email" }, Harness.Texts(customers));
+				Assert.Equal(new[] { "Indices", "id", "town", "email", "phone" }, Harness.Texts(customers));
+				Assert.Equal("NO", Harness.Scalar(Harness.Database, "SELECT IS_NULLABLE FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'customers' AND COLUMN_NAME = 'town'"));
 				Assert.Equal("varchar(60)", Harness.Scalar(Harness.Database, "SELECT COLUMN_TYPE FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'customers' AND COLUMN_NAME = 'town'"));
 				h.Click(customers, "menuItem3");
 				Assert.Single(h.Tabs.TabPages);
@@ -177,8 +225,10 @@ namespace Elrevia.Data.Explorer.Tests
 			{
 				h.Click(h.Node("BDP Providers", "MySQL", "TestBdp", "Tables", "explorer_test.orders"), "miTableRetrieveData");
 				h.Click(h.Node("BDP Providers", "MySQL", "TestBdp", "Tables", "explorer_test.customers"), "miTableRetrieveData");
+				h.Tabs.SelectedIndex = 0;
 				h.Tabs.ContextMenu.MenuItems[0].PerformClick();
-				Assert.Equal(new[] { Prefix + "explorer_test.orders" }, TabTexts(h));
+				Assert.Equal(new[] { Prefix + "explorer_test.customers" }, TabTexts(h));
+				Assert.True(h.Tabs.SelectedTab.Visible);
 				Control grid = Harness.Find(h.Tabs.SelectedTab, typeof(DataGrid));
 				grid.Focus();
 				Message message = Message.Create(grid.Handle, 0x100, (IntPtr)Keys.F4, IntPtr.Zero);
