@@ -277,15 +277,16 @@ namespace Elrevia.Data.Design
 
 		void OnOk(object sender, EventArgs e)
 		{
-			if (nameBox.Text.Trim() == "" || providerBox.SelectedItem == null)
+			string name = nameBox.Text.Trim();
+			if (name == "" || providerBox.SelectedItem == null)
 				return;
-			if (collection.IndexOfConnectionName(nameBox.Text.Trim()) >= 0)
+			if (collection.IndexOfConnectionName(name) >= 0)
 			{
 				MessageBox.Show(this, BdpResources.GetString("Explorer.Control.DuplicateConnection"), BdpResources.GetString("Explorer.Caption"));
 				return;
 			}
 			connectionString = new BdpConnectionString();
-			connectionString.Name = nameBox.Text.Trim();
+			connectionString.Name = name;
 			connectionString.Provider = providerBox.SelectedItem.ToString();
 			collection.Add(connectionString);
 			DialogResult = DialogResult.OK;

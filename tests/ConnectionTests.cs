@@ -68,10 +68,8 @@ namespace Elrevia.Data.Explorer.Tests
 			{
 				AddConnection(h, h.Node("BDP Providers", "MySQL"), "NewBdp");
 				ArrayList message = new ArrayList();
-				Harness.Answer("MessageBoxForm", delegate(Form box)
+				Harness.AnswerMessage(DialogResult.OK, message, delegate
 				{
-					message.Add(Harness.Field(box, "msgbox_text"));
-					box.DialogResult = DialogResult.OK;
 					Harness.Answer("BdpAddConnectionForm", delegate(Form form) { Harness.Press(form, "Cancel"); });
 				});
 				AddConnection(h, h.Node("BDP Providers", "MySQL"), "newbdp");

@@ -36,17 +36,8 @@ namespace Elrevia.Data.Explorer.Tests
 				h.Tree.SelectedNode = target;
 				Assert.True(h.Enabled("menuItemPaste"));
 				ArrayList refused = new ArrayList();
-				Harness.Answer("NewTableNameDlg", delegate(Form form)
-				{
-					Harness.Find(form, typeof(TextBox)).Text = "1customers";
-					Harness.Answer("MessageBoxForm", delegate(Form box)
-					{
-						refused.Add(Harness.Field(box, "msgbox_text"));
-						box.DialogResult = DialogResult.OK;
-						AnswerName("customers_copy", "OK");
-					});
-					Harness.Press(form, "OK");
-				});
+				AnswerName("1customers", "OK");
+				Harness.AnswerMessage(DialogResult.OK, refused, delegate { AnswerName("customers_copy", "OK"); });
 				h.Click(target, "menuItemPaste");
 				Assert.Equal(new object[] { BdpResources.GetString("Explorer.TableNameInvalid") }, refused.ToArray());
 				Assert.Equal(2L, Count(Harness.CopyDatabase, "customers_copy"));
@@ -68,23 +59,12 @@ namespace Elrevia.Data.Explorer.Tests
 				Assert.Equal(3L, Count(Harness.Database, "orders_copy"));
 				h.Click(orders, "menuItemCopy");
 				ArrayList messages = new ArrayList();
-				Harness.Answer("NewTableNameDlg", delegate(Form form)
+				AnswerName("1never", "OK");
+				Harness.AnswerMessage(DialogResult.OK, messages, delegate
 				{
-					Harness.Find(form, typeof(TextBox)).Text = "1never";
-					Harness.Answer("MessageBoxForm", delegate(Form invalid)
-					{
-						messages.Add(Harness.Field(invalid, "msgbox_text"));
-						invalid.DialogResult = DialogResult.OK;
-						AnswerName("never", "Cancel");
-						// Only reached when the Cancel did not end the paste quietly; a valid name then ends the prompt.
-						Harness.Answer("MessageBoxForm", delegate(Form other)
-						{
-							messages.Add(Harness.Field(other, "msgbox_text"));
-							other.DialogResult = DialogResult.OK;
-							AnswerName("never", "OK");
-						});
-					});
-					Harness.Press(form, "OK");
+					AnswerName("never", "Cancel");
+					// Only reached when the Cancel did not end the paste quietly; a valid name then ends the prompt.
+					Harness.AnswerMessage(DialogResult.OK, messages, delegate { AnswerName("never", "OK"); });
 				});
 				h.Click(orders, "menuItemPaste");
 				Assert.Equal(new object[] { BdpResources.GetString("Explorer.TableNameInvalid") }, messages.ToArray());

@@ -235,12 +235,22 @@ namespace Elrevia.Data.Explorer.Tests
 		public static ArrayList AnswerMessage(DialogResult result)
 		{
 			ArrayList texts = new ArrayList();
+			AnswerMessage(result, texts, null);
+			return texts;
+		}
+
+		/// <summary>
+		/// Answers the next message box with the result, adds its text to texts, then runs next (when given).
+		/// </summary>
+		public static void AnswerMessage(DialogResult result, ArrayList texts, Action next)
+		{
 			Answer("MessageBoxForm", delegate(Form box)
 			{
 				texts.Add(Field(box, "msgbox_text"));
 				box.DialogResult = result;
+				if (next != null)
+					next();
 			});
-			return texts;
 		}
 
 		public static Control Find(Control parent, Type type)

@@ -204,12 +204,7 @@ namespace Elrevia.Data.Explorer.Tests
 				h.Click(orders, "menuItem3");
 				h.Click(h.Node("BDP Providers", "MySQL", "TestBdp", "Tables", "explorer_test.customers"), "miTableRetrieveData");
 				ArrayList messages = new ArrayList();
-				Harness.Answer("MessageBoxForm", delegate(Form box)
-				{
-					messages.Add(Harness.Field(box, "msgbox_text"));
-					box.DialogResult = DialogResult.Yes;
-					Harness.Answer("MessageBoxForm", delegate(Form error) { messages.Add(Harness.Field(error, "msgbox_text")); error.DialogResult = DialogResult.OK; });
-				});
+				Harness.AnswerMessage(DialogResult.Yes, messages, delegate { Harness.AnswerMessage(DialogResult.OK, messages, null); });
 				h.Click(orders, "menuItem4");
 				Assert.Equal(new object[] { String.Format(BdpResources.GetString("Explorer.Control.ConfirmDropTable"), "explorer_test.orders") }, messages.ToArray());
 				Assert.Equal(0L, Convert.ToInt64(Harness.Scalar(Harness.Database, "SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'orders'")));
