@@ -479,7 +479,7 @@ namespace Elrevia.Data.Explorer
         /// </summary>
         private void PopulateTable(string sConnStr, string sConnOps, bool bSrc)
         {
-            BdpConnection connection;
+            BdpConnection connection = null;
             try
             {
                 base.Cursor = Cursors.AppStarting;
@@ -512,11 +512,15 @@ namespace Elrevia.Data.Explorer
                         {
                             object tableNameTemp = row["TableName"];
                             object schemaNameTemp = row["SchemaName"];
-                            // A schema is set only when the row has a non-empty one, so the
-                            // quoting below can take it into account.
+                            // The schema is set from the row, or cleared when the row has none, so the
+                            // quoting below uses this row's schema only.
                             if (((schemaNameTemp != null) && (schemaNameTemp != DBNull.Value)) && (schemaNameTemp.ToString() != ""))
                             {
                                 metaData.SetProperty(MetaDataProps.blbSchemaName, schemaNameTemp);
+                            }
+                            else
+                            {
+                                metaData.SetProperty(MetaDataProps.blbSchemaName, "");
                             }
                             metaData.SetProperty(MetaDataProps.blbTableName, tableNameTemp);
                             object quotePrefered;
@@ -555,6 +559,11 @@ namespace Elrevia.Data.Explorer
             }
             catch (Exception exception)
             {
+                if ((connection != null) && (connection.State == ConnectionState.Open))
+                {
+                    connection.Close();
+                }
+                base.Cursor = Cursors.Default;
                 DEUtils.ShowMessage(exception.Message);
             }
         }
@@ -798,6 +807,7 @@ namespace Elrevia.Data.Explorer
                 // Writes the whole DataSet, which here holds only the trace table, as XML.
                 this.dataMigrationResults1.WriteXml(dialog.FileName);
             }
+            dialog.Dispose();
         }
 
         /// <summary>
@@ -820,7 +830,7 @@ namespace Elrevia.Data.Explorer
             this.SrcLabel.Width = this.SrcTableListBox.Width;
             this.DestLabel.Width = this.SrcTableListBox.Width;
             this.ToDestButton.Left = this.SrcTableListBox.Left + this.SrcTableListBox.Width + 4;
-            this.ToDestButton.Top = this.SrcTableListBox.Top + ((this.SrcTableListBox.Height / 2) - (this.ToDestButton.Width / 2));
+            this.ToDestButton.Top = this.SrcTableListBox.Top + ((this.SrcTableListBox.Height / 2) - (this.ToDestButton.Height / 2));
             this.DestComboBox.Left = this.ToDestButton.Left + this.ToDestButton.Width + 4;
             this.DestLabel.Left = this.DestComboBox.Left;
             this.DestTableListBox.Left = this.DestComboBox.Left;

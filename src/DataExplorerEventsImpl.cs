@@ -146,12 +146,15 @@ namespace Elrevia.Data.Explorer
         {
 			string BaseTitle = GetPageTitle(prefix, tabName);
 
-			// Table data never reuses a tab. A page with the same title is removed and a fresh
-			// viewer runs ShowTable again.
+			// Table data never reuses a tab. A page with the same title is removed, forgotten and
+			// disposed, and a fresh viewer runs ShowTable again.
 			int intShowIndex = this.TabAlreadyShown(BaseTitle);
 			if (-1 != intShowIndex)
 			{
+				TabPage oldTab = this.m_tabControl.TabPages[intShowIndex];
 				this.m_tabControl.TabPages.RemoveAt(intShowIndex);
+				m_pageArray.Remove(oldTab);
+				oldTab.Dispose();
 			}
 
 			TabPage newTab = new TabPage(BaseTitle);

@@ -52,7 +52,7 @@ namespace Elrevia.Data.Explorer
 				// the lookup is retried on the next access.
 				if (_connectionsFileName == null)
 				{
-					RegistryKey baseKey   = Registry.CurrentUser.OpenSubKey(BaseKeyRoot);
+					using (RegistryKey baseKey   = Registry.CurrentUser.OpenSubKey(BaseKeyRoot))
 					if (baseKey != null)
 						_connectionsFileName	 = Convert.ToString(baseKey.GetValue("Connection Registry File"));
 				}
@@ -66,7 +66,7 @@ namespace Elrevia.Data.Explorer
 			{
 				if (_driversFileName == null)
 				{
-					RegistryKey baseKey   = Registry.CurrentUser.OpenSubKey(BaseKeyRoot);
+					using (RegistryKey baseKey   = Registry.CurrentUser.OpenSubKey(BaseKeyRoot))
 					if (baseKey != null)
 						_driversFileName	 = Convert.ToString(baseKey.GetValue("Driver Registry File"));
 				}

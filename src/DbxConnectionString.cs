@@ -205,6 +205,8 @@ namespace Elrevia.Data.Explorer
 				}
 				else
 					connectionItem.NameValues["QuoteObjects"] = Convert.ToString( value );
+
+				base.ConnectionOptions = GetConnectionOptions();
 			}
 		}
 
@@ -225,6 +227,8 @@ namespace Elrevia.Data.Explorer
 				}
 				else
 					connectionItem.NameValues["LoginPrompt"] = Convert.ToString( value );
+
+				base.ConnectionOptions = GetConnectionOptions();
 			}
 		}
 
@@ -270,6 +274,7 @@ namespace Elrevia.Data.Explorer
 					connectionItem.NameValues[SDecimalSeparator] = value;
 				
 				base.PropertyDictionary[SDecimalSeparator] = value;
+				base.ConnectionOptions = GetConnectionOptions();
 			}
 		}
 	
@@ -330,6 +335,8 @@ namespace Elrevia.Data.Explorer
 				}
 				else
 					connectionItem.NameValues[SServerCharSet] = value;
+
+				base.ConnectionOptions = GetConnectionOptions();
 			}
 		}
 

@@ -233,7 +233,8 @@ namespace Elrevia.Data.Explorer
 					RemoveConnection(connItem.DriverName, connectionName);
 
 					DriverItem aItem = GetDriverItem(connItem.DriverName);
-					aItem.AddConnection(connItem);
+					if (aItem != null)
+						aItem.AddConnection(connItem);
 
 					return;
 				}

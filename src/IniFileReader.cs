@@ -103,7 +103,7 @@ namespace Elrevia.Data.Explorer
 
 				if (line == null)
 					IsEof = true;
-				else if (line.StartsWith("["))
+				else if (AllTrimString(line).StartsWith("["))
 					break;
 				else
 					AddToCollection(line, values);

@@ -138,7 +138,7 @@ namespace Elrevia.Data.Explorer
 		}
 		/// <summary>
 		/// Writes the check state only after OnCheckChanged has set m_AllowChanges; a failed write
-		/// rolls back through Abort and reports failure.
+		/// puts the box back to the stored value, rolls back through Abort and reports failure.
 		/// </summary>
 		protected override bool Commit(CurrencyManager dataSource, int rowNum)
 		{
@@ -155,6 +155,9 @@ namespace Elrevia.Data.Explorer
 			}
 			catch(Exception)
 			{
+				m_synching = true;
+				c.Checked = Convert.ToBoolean(GetColumnValueAtRow(dataSource, rowNum));
+				m_synching = false;
 				Abort(rowNum);
 				return false;
 			}
@@ -195,7 +198,7 @@ namespace Elrevia.Data.Explorer
 		/// </summary>
 		public void removeCheckBox( int rowNum )
 		{
-			if ( m_checks.Count > 0 )
+			if ( rowNum < m_checks.Count )
 			{
 				CheckBox cb = (CheckBox)m_checks[rowNum];
 				if ( cb != null )
@@ -270,10 +273,11 @@ namespace Elrevia.Data.Explorer
 
 		void OnDataRowDeleting(object sender, DataRowChangeEventArgs e)
 		{
-			// Uses the grid's current row rather than the row being deleted, so the two must
-			// match.
-			int row = m_DataGrid.CurrentRowIndex;
-			removeCheckBox( row );
+			// The box at the deleted row's place in the view goes, whichever row is current.
+			DataView view = ((DataSet)m_DataGrid.DataSource).Tables[0].DefaultView;
+			for ( int row = 0; row < view.Count; row++ )
+				if ( view[row].Row == e.Row )
+					removeCheckBox( row );
 		}
 
 		void OnDataRowChanging(object sender, DataRowChangeEventArgs e)

@@ -68,6 +68,12 @@ namespace Elrevia.Data.Explorer.Tests
 					connection.ConnectionOptions);
 				connection.SQLDialect = 3;
 				Assert.EndsWith("; TRANSISOLATION=;SqlDialect=3;QuoteObjects=True;", connection.ConnectionOptions);
+				connection.ServerCharSet = "utf8";
+				Assert.EndsWith(";QuoteObjects=True;ServerCharSet=utf8;", connection.ConnectionOptions);
+				connection.QuoteObjects = false;
+				Assert.EndsWith(";QuoteObjects=False;ServerCharSet=utf8;", connection.ConnectionOptions);
+				connection.LoginPrompt = true;
+				Assert.Contains(";LoginPrompt=True;", connection.ConnectionOptions);
 				Assert.Throws<Exception>(delegate { new DbxConnectionManager().GetBdpConnectionString("Orphan"); });
 			}
 		}

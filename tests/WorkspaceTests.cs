@@ -255,6 +255,9 @@ namespace Elrevia.Data.Explorer.Tests
 				Assert.Equal(false, designer.dataTable1.Rows[0]["AllowNull"]);
 				autoIncrement[2].CheckState = CheckState.Checked;
 				Assert.False(allowNull[2].Checked);
+				// The grid's current row is now 2; deleting row 0 takes row 0's boxes.
+				designer.dataTable1.Rows[0].Delete();
+				Assert.Same(allowNull[1], Harness.Call(grid.TableStyles[0].GridColumnStyles[4], "getCheckBox", 0));
 			}
 		}
 
