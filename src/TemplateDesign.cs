@@ -138,7 +138,7 @@ namespace Elrevia.Data.Explorer
 		}
 		/// <summary>
 		/// Writes the check state only after OnCheckChanged has set m_AllowChanges; a failed write
-		/// puts the box back to the stored value, rolls back through Abort and reports failure.
+		/// turns the box back, rolls back through Abort and reports failure.
 		/// </summary>
 		protected override bool Commit(CurrencyManager dataSource, int rowNum)
 		{
@@ -156,7 +156,7 @@ namespace Elrevia.Data.Explorer
 			catch(Exception)
 			{
 				m_synching = true;
-				c.Checked = Convert.ToBoolean(GetColumnValueAtRow(dataSource, rowNum));
+				c.Checked = !c.Checked;
 				m_synching = false;
 				Abort(rowNum);
 				return false;
