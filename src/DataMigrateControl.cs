@@ -49,9 +49,9 @@ namespace Elrevia.Data.Explorer
             this.InitNames();
             // The trace table is the DataSet's only table, and the rest of the class reaches it as
             // Tables[0].
-            DataTable migrationTraceTemp = BdpMetaDataHelper.GetDataMigrationTrace();
-            migrationTraceTemp.TableName = "DataMigrationTrace";
-            this.dataMigrationResults1.Tables.Add(migrationTraceTemp);
+            DataTable migrationTrace = BdpMetaDataHelper.GetDataMigrationTrace();
+            migrationTrace.TableName = "DataMigrationTrace";
+            this.dataMigrationResults1.Tables.Add(migrationTrace);
         }
 
         protected override void Dispose(bool disposing)
@@ -178,7 +178,7 @@ namespace Elrevia.Data.Explorer
             this.DestComboBox.TabIndex = ((int)(manager.GetObject("DestComboBox.TabIndex")));
             this.DestComboBox.Text = manager.GetString("DestComboBox.Text");
             this.DestComboBox.Visible = ((bool)(manager.GetObject("DestComboBox.Visible")));
-            this.DestComboBox.SelectedIndexChanged += new System.EventHandler(this.DestComboBox_TextChanged);
+            this.DestComboBox.SelectedIndexChanged += new System.EventHandler(this.DestComboBox_SelectedIndexChanged);
             this.DestLabel.AccessibleDescription = manager.GetString("DestLabel.AccessibleDescription");
             this.DestLabel.AccessibleName = manager.GetString("DestLabel.AccessibleName");
             this.DestLabel.Anchor = ((System.Windows.Forms.AnchorStyles)(manager.GetObject("DestLabel.Anchor")));
@@ -217,7 +217,7 @@ namespace Elrevia.Data.Explorer
             this.SrcComboBox.TabIndex = ((int)(manager.GetObject("SrcComboBox.TabIndex")));
             this.SrcComboBox.Text = manager.GetString("SrcComboBox.Text");
             this.SrcComboBox.Visible = ((bool)(manager.GetObject("SrcComboBox.Visible")));
-            this.SrcComboBox.SelectedIndexChanged += new System.EventHandler(this.SrcComboBox_TextChanged);
+            this.SrcComboBox.SelectedIndexChanged += new System.EventHandler(this.SrcComboBox_SelectedIndexChanged);
             this.SrcLabel.AccessibleDescription = manager.GetString("SrcLabel.AccessibleDescription");
             this.SrcLabel.AccessibleName = manager.GetString("SrcLabel.AccessibleName");
             this.SrcLabel.Anchor = ((System.Windows.Forms.AnchorStyles)(manager.GetObject("SrcLabel.Anchor")));
@@ -510,19 +510,19 @@ namespace Elrevia.Data.Explorer
                     {
                         foreach (DataRow row in tables.Rows)
                         {
-                            object tableNameTemp = row["TableName"];
-                            object schemaNameTemp = row["SchemaName"];
+                            object tableName = row["TableName"];
+                            object schemaName = row["SchemaName"];
                             // The schema is set from the row, or cleared when the row has none, so the
                             // quoting below uses this row's schema only.
-                            if (((schemaNameTemp != null) && (schemaNameTemp != DBNull.Value)) && (schemaNameTemp.ToString() != ""))
+                            if (((schemaName != null) && (schemaName != DBNull.Value)) && (schemaName.ToString() != ""))
                             {
-                                metaData.SetProperty(MetaDataProps.blbSchemaName, schemaNameTemp);
+                                metaData.SetProperty(MetaDataProps.blbSchemaName, schemaName);
                             }
                             else
                             {
                                 metaData.SetProperty(MetaDataProps.blbSchemaName, "");
                             }
-                            metaData.SetProperty(MetaDataProps.blbTableName, tableNameTemp);
+                            metaData.SetProperty(MetaDataProps.blbTableName, tableName);
                             object quotePrefered;
                             metaData.GetProperty(MetaDataProps.blbPreferQuote, out quotePrefered);
                             object quotedName = null;
@@ -538,15 +538,15 @@ namespace Elrevia.Data.Explorer
                             // quoted or unquoted name.
                             if ((quotedName != null) && (quotedName.ToString().Trim() != string.Empty))
                             {
-                                tableNameTemp = quotedName;
+                                tableName = quotedName;
                             }
                             if (bSrc)
                             {
-                                SrcTableListBox.Items.Add(tableNameTemp);
+                                SrcTableListBox.Items.Add(tableName);
                             }
                             else
                             {
-                                DestTableListBox.Items.Add(tableNameTemp);
+                                DestTableListBox.Items.Add(tableName);
                             }
                         }
                     }
@@ -569,10 +569,10 @@ namespace Elrevia.Data.Explorer
         }
 
         /// <summary>
-        /// Wired to SelectedIndexChanged despite its name. It stores the chosen connection's string
-        /// and options for the later upload, then lists that connection's tables.
+        /// Stores the chosen connection's string and options for the later upload, then lists that
+        /// connection's tables.
         /// </summary>
-        private void SrcComboBox_TextChanged(object sender, EventArgs e)
+        private void SrcComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (SrcComboBox.SelectedItem != null)
             {
@@ -583,7 +583,7 @@ namespace Elrevia.Data.Explorer
             }
         }
 
-        private void DestComboBox_TextChanged(object sender, EventArgs e)
+        private void DestComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (DestComboBox.SelectedItem != null)
             {
@@ -610,16 +610,16 @@ namespace Elrevia.Data.Explorer
         {
             if (SrcTableListBox.SelectedItems != null)
             {
-                foreach (object obj2 in SrcTableListBox.SelectedItems)
+                foreach (object table in SrcTableListBox.SelectedItems)
                 {
-                    if (DestTableListBox.Items.IndexOf(obj2) != -1)
+                    if (DestTableListBox.Items.IndexOf(table) != -1)
                     {
-                        DEUtils.ShowMessage(string.Format(BdpResources.GetString("DataMigration.TableInDestination"), obj2.ToString()));
+                        DEUtils.ShowMessage(string.Format(BdpResources.GetString("DataMigration.TableInDestination"), table.ToString()));
                     }
                     else
                     {
-                        DestTableListBox.Items.Add(obj2.ToString());
-                        DestTableListBox.SelectedItem = obj2;
+                        DestTableListBox.Items.Add(table.ToString());
+                        DestTableListBox.SelectedItem = table;
                     }
                 }
             }
@@ -664,16 +664,16 @@ namespace Elrevia.Data.Explorer
             {
                 for (int i = in_rowIndex; i <= (count - 1); i++)
                 {
-                    DataRow migrationTraceTemp = this.dataMigrationResults1.Tables[0].NewRow();
+                    DataRow traceRow = this.dataMigrationResults1.Tables[0].NewRow();
                     for (int k = 0; k < this.CopyTable.Trace.Columns.Count; k++)
                     {
-                        migrationTraceTemp[k] = this.CopyTable.Trace.Rows[i][k];
+                        traceRow[k] = this.CopyTable.Trace.Rows[i][k];
                     }
                     this.RowIndex++;
                     // Column 0 holds a running number kept across all tables and copies. It
                     // restarts only when the trace is cleared.
-                    migrationTraceTemp[0] = Convert.ToString(this.RowIndex);
-                    this.dataMigrationResults1.Tables[0].Rows.Add(migrationTraceTemp);
+                    traceRow[0] = Convert.ToString(this.RowIndex);
+                    this.dataMigrationResults1.Tables[0].Rows.Add(traceRow);
                     this.dataGrid1.DataSource = this.dataMigrationResults1;
                     this.dataGrid1.DataMember = this.dataMigrationResults1.Tables[0].TableName;
                     this.dataGrid1.Select(this.dataMigrationResults1.Tables[0].Rows.Count - 1);
@@ -711,35 +711,34 @@ namespace Elrevia.Data.Explorer
                 this.EnableControls(false);
                 srcConnection.Open();
                 dstConnection.Open();
-                foreach (object obj2 in SrcTableListBox.SelectedItems)
+                foreach (object table in SrcTableListBox.SelectedItems)
                 {
                     this.CopyTable = new BdpCopyTable();
                     srcCmd.Connection = srcConnection;
-                    srcCmd.CommandText = obj2.ToString();
+                    srcCmd.CommandText = table.ToString();
                     srcCmd.CommandType = CommandType.TableDirect;
                     this.CopyTable.SourceCommand = srcCmd;
                     this.CopyTable.Destination = dstConnection;
-                    ISQLMetaData metaData = dstConnection.GetMetaData();
-                    ISQLMetaData data2 = srcConnection.GetMetaData();
+                    ISQLMetaData dstMetaData = dstConnection.GetMetaData();
+                    ISQLMetaData srcMetaData = srcConnection.GetMetaData();
                     // A two-part name such as "dbo.Orders" keeps only the part after the dot, so
                     // the destination table is named without the source schema. Any other number
                     // of parts passes the whole name through.
-                    string[] strArray = obj2.ToString().Split(new char[] { '.' });
-                    if (2 == strArray.Length)
+                    string[] nameParts = table.ToString().Split(new char[] { '.' });
+                    if (2 == nameParts.Length)
                     {
-                        this.CopyTable.DestinationTable = BdpMetaDataHelper.GetQuotedName(data2, metaData, "", strArray[1]);
+                        this.CopyTable.DestinationTable = BdpMetaDataHelper.GetQuotedName(srcMetaData, dstMetaData, "", nameParts[1]);
                     }
                     else
                     {
-                        this.CopyTable.DestinationTable = BdpMetaDataHelper.GetQuotedName(data2, metaData, "", obj2.ToString());
+                        this.CopyTable.DestinationTable = BdpMetaDataHelper.GetQuotedName(srcMetaData, dstMetaData, "", table.ToString());
                     }
                     
                     // The bar is only a busy indicator, not a real percentage. With Step 1 it
                     // climbs by one on each poll and wraps back to 0 at 10000.
                     this.progressBar1.Value = 0;
                     this.progressBar1.Maximum = 10000;
-                    Thread t;
-                    t = new Thread(new ThreadStart(this.ThreadProcCopyTable));
+                    Thread t = new Thread(new ThreadStart(this.ThreadProcCopyTable));
                     t.Start();
                     Thread.Sleep(0);
                     int rowIndex = 0;
@@ -747,7 +746,7 @@ namespace Elrevia.Data.Explorer
                     {
                         rowIndex = this.CopyAndShowRow(rowIndex);
                         this.progressBar1.PerformStep();
-                        if (this.progressBar1.Value >= 10000)
+                        if (this.progressBar1.Value >= this.progressBar1.Maximum)
                         {
                             this.progressBar1.Value = 0;
                         }
@@ -786,14 +785,14 @@ namespace Elrevia.Data.Explorer
         /// <summary>
         /// CancelButton is left enabled, so the host can still be closed while a copy is running.
         /// </summary>
-        private void EnableControls(bool bHost)
+        private void EnableControls(bool enable)
         {
-            SrcComboBox.Enabled = bHost;
-            DestComboBox.Enabled = bHost;
-            SrcTableListBox.Enabled = bHost;
-            DestTableListBox.Enabled = bHost;
-            ToDestButton.Enabled = bHost;
-            UploadButton.Enabled = bHost;
+            SrcComboBox.Enabled = enable;
+            DestComboBox.Enabled = enable;
+            SrcTableListBox.Enabled = enable;
+            DestTableListBox.Enabled = enable;
+            ToDestButton.Enabled = enable;
+            UploadButton.Enabled = enable;
         }
 
         private void SaveMenuItem_Click(object sender, EventArgs e)
