@@ -55,7 +55,7 @@ namespace Elrevia.Data.Explorer
         /// </summary>
         private ISQLDataSource custom;
         /// <summary>
-        /// Resolved on first use by get_nonCustomImpl and cached after that.
+        /// Resolved on first use by getNonCustomImpl and cached after that.
         /// </summary>
         private ISQLDataSource nonCustom;
         internal DbxConnectionManager mgr;
@@ -542,28 +542,28 @@ namespace Elrevia.Data.Explorer
 			this.ResumeLayout(false);
 		}
 
-        private ISQLDataSource get_customImpl()
+        private ISQLDataSource getCustomImpl()
         {
             return this.custom;
         }
 
-        private ISQLDataSource get_nonCustomImpl()
+        private ISQLDataSource getNonCustomImpl()
         {
             if (this.nonCustom != null)
             {
                 return this.nonCustom;
             }
             // Becomes true only when a class from the configured assembly has been instantiated.
-            bool flag = false;
+            bool created = false;
             // Get the registry key where we obtain the name of the dll.
             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\Elrevia\\BDS\\5.0\\ElreviaDataExplorer");
             if (key != null)
             {
-                object obj2 = key.GetValue("CustomAssembly");
-                if (obj2 != null)
+                object assemblyPath = key.GetValue("CustomAssembly");
+                if (assemblyPath != null)
                 {
                     // Load through reflection and obtain the Type.
-                    Assembly assembly = Assembly.LoadFrom(obj2.ToString());
+                    Assembly assembly = Assembly.LoadFrom(assemblyPath.ToString());
                     // The first class that implements the interface, matched by its full name, is
                     // used and the rest are ignored.
                     foreach (Type type in assembly.GetTypes())
@@ -573,7 +573,7 @@ namespace Elrevia.Data.Explorer
                             try
                             {
                                 this.nonCustom = (ISQLDataSource) Activator.CreateInstance(type);
-                                flag = true;
+                                created = true;
                             }
                             catch (Exception exp)
                             {
@@ -586,7 +586,7 @@ namespace Elrevia.Data.Explorer
             }
             // A missing key, a missing value or no matching class falls back to the shared data
             // source.
-            if (!flag)
+            if (!created)
             {
                 this.nonCustom = BdpConnectionManager.DataSource;
             }
@@ -603,14 +603,14 @@ namespace Elrevia.Data.Explorer
         /// ignoring case. Returns null when nothing matches. At startup the first root is the Dbx
         /// root; after connectionChanged it is the Bdp root.
         /// </summary>
-        private TreeNode findConnection(string connectionName)
+        private TreeNode findProvider(string providerName)
         {
             TreeNode providerNode = this.treeView.Nodes[0].FirstNode;
             if (providerNode != null)
             {
                 do
                 {
-                    if (String.Compare(connectionName, providerNode.Text, true) == 0)
+                    if (String.Compare(providerName, providerNode.Text, true) == 0)
                     {
                         return providerNode;
                     }
@@ -662,9 +662,9 @@ namespace Elrevia.Data.Explorer
                             // The new connection can belong to a provider other than the selected
                             // one, so its provider node is looked up by the name the dialog
                             // returns.
-                            String name = ((BdpConnectionString)dlg.ConnectionString).Provider;
-                            TreeNode f = this.findConnection(name);
-                            this.fillConnections(f);
+                            String providerName = ((BdpConnectionString)dlg.ConnectionString).Provider;
+                            TreeNode providerNode = this.findProvider(providerName);
+                            this.fillConnections(providerNode);
                         }
                     }
                 }
@@ -695,7 +695,7 @@ namespace Elrevia.Data.Explorer
             // Close is offered only for an open connection. Untagged nodes disable it.
             if (this.treeView.SelectedNode.Tag != null)
             {
-                BdpConnection con = (BdpConnection) ((TVData) this.treeView.SelectedNode.Tag).Connection;
+                BdpConnection con = ((TVData) this.treeView.SelectedNode.Tag).Connection;
                 miConnectionClose.Enabled = (con != null) && (con.State == ConnectionState.Open);
             }
 			else
@@ -756,7 +756,7 @@ namespace Elrevia.Data.Explorer
         {
             string connStr = mgr.GetConnectionString(connectionNode.Text);
             BdpConnection con = new BdpConnection(connStr);
-            closeConnection((BdpConnection) ((TVData) connectionNode.Tag).Connection);
+            closeConnection(((TVData) connectionNode.Tag).Connection);
             connectionNode.Collapse();
             connectionNode.Nodes.Clear();
             connectionNode.Nodes.Add("connection");
@@ -799,7 +799,7 @@ namespace Elrevia.Data.Explorer
                     else
                     {
                         BdpConnectionManager.ConnectionStrings[index] = dlg.ConnectionString;
-                        BdpConnection con = (BdpConnection) ((TVData) this.treeView.SelectedNode.Tag).Connection;
+                        BdpConnection con = ((TVData) this.treeView.SelectedNode.Tag).Connection;
                         closeConnection(con);
                         this.treeView.SelectedNode.Collapse();
                         this.treeView.SelectedNode.Nodes.Clear();
@@ -832,7 +832,7 @@ namespace Elrevia.Data.Explorer
 
         private void miConnectionClose_Click(object sender, EventArgs e)
         {
-            BdpConnection con = (BdpConnection) ((TVData) this.treeView.SelectedNode.Tag).Connection;
+            BdpConnection con = ((TVData) this.treeView.SelectedNode.Tag).Connection;
             closeConnection(con);
             this.treeView.SelectedNode.Collapse();
             this.treeView.SelectedNode.Nodes.Clear();
@@ -881,7 +881,7 @@ namespace Elrevia.Data.Explorer
             {
                 if (events == null)
                     events = impl.GetDataExplorerEvents();
-                BdpConnection con = (BdpConnection)((TVData)treeView.SelectedNode.Tag).Connection;
+                BdpConnection con = ((TVData)treeView.SelectedNode.Tag).Connection;
                 // Windows are captioned with a running number, first 1, then 2, and so on.
                 // ResetSQLWCount winds the number back.
                 DataExplorerControl.sqlNum++;
@@ -922,10 +922,9 @@ namespace Elrevia.Data.Explorer
         /// </summary>
         private void showData()
         {
-            BdpConnection connParent = (BdpConnection) ((TVData) this.treeView.SelectedNode.Parent.Parent.Parent.Tag).Connection;
             if (events == null)
                 events = impl.GetDataExplorerEvents();
-            BdpConnection con = (BdpConnection)((TVData)this.treeView.SelectedNode.Parent.Parent.Tag).Connection;
+            BdpConnection con = ((TVData)this.treeView.SelectedNode.Parent.Parent.Tag).Connection;
             String tableName = ((TVData) this.treeView.SelectedNode.Tag).Name;
             events.ShowTabControl(con, tableName, tableName, constructTableQuery(this.treeView.SelectedNode.Parent.Parent), false, TabControlType.TableData);
         }
@@ -999,7 +998,7 @@ namespace Elrevia.Data.Explorer
                 events = impl.GetDataExplorerEvents();
             // procNode sits under a Procedures or Functions category, so its grandparent is the
             // connection.
-            BdpConnection con = (BdpConnection)((TVData)procNode.Parent.Parent.Tag).Connection;
+            BdpConnection con = ((TVData)procNode.Parent.Parent.Tag).Connection;
             events.ShowTabControl(con, "", procNode.Text, constructTableQuery(procNode.Parent.Parent), false, TabControlType.StoredProcedure);
         }
 
@@ -1087,7 +1086,7 @@ namespace Elrevia.Data.Explorer
                 {
                     if (child.Tag is TVData)
                     {
-                        BdpConnection con = (BdpConnection)((TVData)child.Tag).Connection;
+                        BdpConnection con = ((TVData)child.Tag).Connection;
                         if (con != null)
                             closeConnection(con);
                     }
@@ -1113,7 +1112,7 @@ namespace Elrevia.Data.Explorer
         /// </summary>
         private void fillCustomProvider()
         {
-            String[] providers = this.get_nonCustomImpl().GetProviders();
+            String[] providers = this.getNonCustomImpl().GetProviders();
             if (null == providers)
                 return;
             this.treeView.Nodes.Clear();
@@ -1143,9 +1142,9 @@ namespace Elrevia.Data.Explorer
         /// </summary>
         private void fillProviders()
         {
-            if (this.get_customImpl() != null)
+            if (this.getCustomImpl() != null)
             {
-                String[] providers = this.get_customImpl().GetProviders();
+                String[] providers = this.getCustomImpl().GetProviders();
                 if (null == providers)
                     return;
                 TreeNode root = this.treeView.Nodes.Add(BdpResources.GetString("Explorer.Control.DbxProviders"));
@@ -1181,11 +1180,11 @@ namespace Elrevia.Data.Explorer
             String[] connections;
             if( custom )
             {
-                connections = this.get_customImpl().GetConnections(provider.Text);
+                connections = this.getCustomImpl().GetConnections(provider.Text);
             }
             else
             {
-                connections = this.get_nonCustomImpl().GetConnections(provider.Text);
+                connections = this.getNonCustomImpl().GetConnections(provider.Text);
             }
             
 
@@ -1247,14 +1246,14 @@ namespace Elrevia.Data.Explorer
                     {
                         String bdpName = this.mgr.AssociatedBdpName(node.Parent.Text);
                         if (bdpName != null)
-                            objectTypes = this.get_nonCustomImpl().GetDbObjectTypes(bdpName);
+                            objectTypes = this.getNonCustomImpl().GetDbObjectTypes(bdpName);
                     }
                     if (objectTypes == null)
-                        objectTypes = this.get_customImpl().GetDbObjectTypes(node.Parent.Text);
+                        objectTypes = this.getCustomImpl().GetDbObjectTypes(node.Parent.Text);
                 }
                 else
                 {
-                    objectTypes = this.get_nonCustomImpl().GetDbObjectTypes(node.Parent.Text);
+                    objectTypes = this.getNonCustomImpl().GetDbObjectTypes(node.Parent.Text);
                 }
 
                 if (((IList) objectTypes).Contains("Tables"))
@@ -1283,10 +1282,11 @@ namespace Elrevia.Data.Explorer
         }
 
         /// <summary>
-        /// Returns the table name for the given schema and name. It is delimited when the metadata
-        /// reports identifier quoting. SCHEMANAME stays set on metaData afterwards.
+        /// Returns the name the tree shows for the table, view, synonym or procedure of the given
+        /// schema and name. It is delimited when the metadata reports identifier quoting.
+        /// SCHEMANAME stays set on metaData afterwards.
         /// </summary>
-        private String getMetaDataColumn(ISQLMetaData metaData, String schema, String name)
+        private String getShownName(ISQLMetaData metaData, String schema, String name)
         {
             metaData.SetProperty(MetaDataProps.SCHEMANAME, schema);
             metaData.SetProperty(MetaDataProps.COLUMNNAME, name);
@@ -1310,12 +1310,12 @@ namespace Elrevia.Data.Explorer
         /// Drops everything up to and including the first dot: "dbo.Orders" gives "Orders" and
         /// "a.b.c" gives "b.c". A name with no dot, or starting with a dot, is returned whole.
         /// </summary>
-        private String shortTableName(String schemaName)
+        private String shortTableName(String qualifiedName)
         {
-            int pos = schemaName.IndexOf('.');
-            String shortName = schemaName;
+            int pos = qualifiedName.IndexOf('.');
+            String shortName = qualifiedName;
             if (pos > 0)
-                shortName = schemaName.Substring(pos + 1, schemaName.Length - pos - 1);
+                shortName = qualifiedName.Substring(pos + 1, qualifiedName.Length - pos - 1);
             return shortName;
         }
 
@@ -1328,10 +1328,8 @@ namespace Elrevia.Data.Explorer
             int dotPos = objectName.IndexOf(".");
             if (dotPos > 0)
             {
-                String schemaStr = objectName.Substring(0, dotPos);
-                String nameStr = objectName.Substring(dotPos + 1, objectName.Length - (dotPos + 1));
-                schemaPart = schemaStr;
-                namePart = nameStr;
+                schemaPart = objectName.Substring(0, dotPos);
+                namePart = objectName.Substring(dotPos + 1, objectName.Length - (dotPos + 1));
             }
             else
             {
@@ -1350,16 +1348,16 @@ namespace Elrevia.Data.Explorer
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
-                BdpConnection con = (BdpConnection)((TVData)parentNode.Parent.Tag).Connection;
+                BdpConnection con = ((TVData)parentNode.Parent.Tag).Connection;
                 this.openConnection(con);
                 parentNode.Nodes.Clear();
                 ISQLMetaData metaData = con.GetMetaData();
                 DataTable tab = metaData.GetTables("", tableType);
                 foreach (DataRow row in tab.Rows)
                 {
-                    String columnText = getMetaDataColumn(metaData, row["SchemaName"].ToString(), row["TableName"].ToString());
+                    String shownName = getShownName(metaData, row["SchemaName"].ToString(), row["TableName"].ToString());
 
-                    TreeNode node = parentNode.Nodes.Add(columnText);
+                    TreeNode node = parentNode.Nodes.Add(shownName);
                     if (tableType == TableType.Tables)
                     {
                         // Name keeps the displayed text, which may be delimited, while Schema is
@@ -1367,7 +1365,7 @@ namespace Elrevia.Data.Explorer
                         // them; views use cmView.
                         node.Tag = new TVData(this.cmTable, TVNodeType.Table);
 						((TVData)node.Tag).Schema = row["SchemaName"].ToString().Trim();
-						((TVData)node.Tag).Name = columnText.ToString().Trim();
+						((TVData)node.Tag).Name = shownName.Trim();
                         node.ImageIndex = 7;
                         node.SelectedImageIndex = 7;
                     }
@@ -1375,7 +1373,7 @@ namespace Elrevia.Data.Explorer
                     {
                         node.Tag = new TVData(this.cmView, TVNodeType.View);
 						((TVData)node.Tag).Schema = row["SchemaName"].ToString().Trim();
-						((TVData)node.Tag).Name = columnText.ToString().Trim();
+						((TVData)node.Tag).Name = shownName.Trim();
                         node.ImageIndex = 8;
                         node.SelectedImageIndex = 8;
                     }
@@ -1440,17 +1438,16 @@ namespace Elrevia.Data.Explorer
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
-                BdpConnection con = (BdpConnection)((TVData)parentNode.Parent.Tag).Connection;
+                BdpConnection con = ((TVData)parentNode.Parent.Tag).Connection;
                 this.openConnection(con);
-                DataTable procedures = null;
                 ISQLMetaData metaData = con.GetMetaData();
-                procedures = con.GetMetaData().GetProcedures("", procType);
+                DataTable procedures = con.GetMetaData().GetProcedures("", procType);
                 parentNode.Nodes.Clear();
 
                 foreach (DataRow row in procedures.Rows)
                 {
-                    String columnText = getMetaDataColumn(metaData, row["SchemaName"].ToString(), row["ProcName"].ToString());
-                    TreeNode node = parentNode.Nodes.Add(columnText);
+                    String shownName = getShownName(metaData, row["SchemaName"].ToString(), row["ProcName"].ToString());
+                    TreeNode node = parentNode.Nodes.Add(shownName);
                     node.Tag = new TVData(this.cmProcedure, TVNodeType.Procedure);
                     node.ImageIndex = 5;
                     node.SelectedImageIndex = 5;
@@ -1504,7 +1501,7 @@ namespace Elrevia.Data.Explorer
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
-                BdpConnection con = (BdpConnection)((TVData)parentNode.Parent.Parent.Tag).Connection;
+                BdpConnection con = ((TVData)parentNode.Parent.Parent.Tag).Connection;
                 this.openConnection(con);
                 Boolean isTable;
                 if ((columnType == "tblcolumn") || (columnType == "syncolumn"))
@@ -1569,15 +1566,14 @@ namespace Elrevia.Data.Explorer
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
-                BdpConnection con = (BdpConnection)((TVData)parentNode.Parent.Parent.Parent.Tag).Connection;
+                BdpConnection con = ((TVData)parentNode.Parent.Parent.Parent.Tag).Connection;
                 this.openConnection(con);
                 parentNode.Nodes.Clear();
-                DataTable indexes = null;
                 ISQLMetaData metaDataIndexes = con.GetMetaData();
                 String schemaName = ((TVData)parentNode.Parent.Tag).Schema;
                 metaDataIndexes.SetProperty(MetaDataProps.SCHEMANAME, schemaName);
-                String columnName = shortTableName(parentNode.Parent.Text);
-                 indexes = metaDataIndexes.GetIndices(columnName, IndexType.Primary | IndexType.Unique | IndexType.Non_Unique | IndexType.Clustered | IndexType.Sort);
+                String tableName = shortTableName(parentNode.Parent.Text);
+                DataTable indexes = metaDataIndexes.GetIndices(tableName, IndexType.Primary | IndexType.Unique | IndexType.Non_Unique | IndexType.Clustered | IndexType.Sort);
   
                 // Rows of one index are expected to be consecutive, since a new index node starts
                 // whenever IndexName changes. Rows (PK,ID), (PK,REGION), (IX1,NAME) give PK
@@ -1628,7 +1624,7 @@ namespace Elrevia.Data.Explorer
             this.treeView.BeginUpdate();
             try
             {
-                BdpConnection con = (BdpConnection)((TVData)node.Parent.Parent.Tag).Connection;
+                BdpConnection con = ((TVData)node.Parent.Parent.Tag).Connection;
                 this.openConnection(con);
                 TreeNode indexNode = node.Nodes.Add(BdpResources.GetString("Explorer.Control.Indices"));
                 indexNode.ImageIndex = 3;
@@ -1652,17 +1648,16 @@ namespace Elrevia.Data.Explorer
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
-                BdpConnection con = (BdpConnection)((TVData)node.Parent.Tag).Connection;
+                BdpConnection con = ((TVData)node.Parent.Tag).Connection;
                 this.openConnection(con);
                 ISQLMetaData metaData = con.GetMetaData();
-                DataTable synonyms = null;
-                synonyms = metaData.GetTables("", TableType.Synonyms);
+                DataTable synonyms = metaData.GetTables("", TableType.Synonyms);
                 node.Nodes.Clear();
-                String columnText;
+                String shownName;
                 foreach (DataRow row in synonyms.Rows)
                 {
-                    columnText = getMetaDataColumn(metaData, row["SchemaName"].ToString(), row["TableName"].ToString());
-                    TreeNode synNode = node.Nodes.Add(columnText);
+                    shownName = getShownName(metaData, row["SchemaName"].ToString(), row["TableName"].ToString());
+                    TreeNode synNode = node.Nodes.Add(shownName);
                     synNode.ImageIndex = 6;
                     synNode.SelectedImageIndex = 6;
                     synNode.Tag = new TVData(this.cmTable, TVNodeType.Synonym);
@@ -1871,8 +1866,8 @@ namespace Elrevia.Data.Explorer
         /// </summary>
         private void miTableDrop_Click(object sender, EventArgs e)
         {
-            BdpConnection con = (BdpConnection) ((TVData) this.treeView.SelectedNode.Parent.Parent.Tag).Connection;
-            // tableName is the node text, which may be delimited; tablename further down is the
+            BdpConnection con = ((TVData) this.treeView.SelectedNode.Parent.Parent.Tag).Connection;
+            // tableName is the node text, which may be delimited; tagName further down is the
             // tag's Name. The drop uses the node text.
             String tableName = this.treeView.SelectedNode.Text;
             if (DEUtils.ShowYesNo(String.Format(BdpResources.GetString("Explorer.Control.ConfirmDropTable"), this.treeView.SelectedNode.Text)) == DialogResult.Yes)
@@ -1884,7 +1879,7 @@ namespace Elrevia.Data.Explorer
                         ISQLMetaData metaData = con.GetMetaData();
                         ISQLSchemaCreate dropper = metaData.GetSchemaCreate();
                         String tableSchema = ((TVData) this.treeView.SelectedNode.Tag).Schema;
-                        String tablename = ((TVData) this.treeView.SelectedNode.Tag).Name;
+                        String tagName = ((TVData) this.treeView.SelectedNode.Tag).Name;
                         if (dropper != null)
                         {
                             dropper.DropObject(ObjectType.Table, tableName, "");
@@ -1904,10 +1899,10 @@ namespace Elrevia.Data.Explorer
                             // A tab may be keyed by either form of the name, so both forms are
                             // closed.
                             if (this.quoteObjects(con))
-                                events.CloseOpenTabs(this.getMetaDataColumn(metaData, tableSchema, tablename));
+                                events.CloseOpenTabs(this.getShownName(metaData, tableSchema, tagName));
                             else
                                 events.CloseOpenTabs(tableName);
-                            events.CloseOpenTabs(tablename);
+                            events.CloseOpenTabs(tagName);
                         }
                     }
                 }
@@ -1926,7 +1921,7 @@ namespace Elrevia.Data.Explorer
         {
             try
             {
-                BdpConnection conn = (BdpConnection) ((TVData) this.treeView.SelectedNode.Parent.Tag).Connection;
+                BdpConnection conn = ((TVData) this.treeView.SelectedNode.Parent.Tag).Connection;
                 this.openConnection(conn);
                 String createTitle = BdpResources.GetString("Explorer.Control.TableDesign") + this.treeView.SelectedNode.Parent.Text;
                 this.launchTableDesigner(conn, createTitle, "");
@@ -1945,11 +1940,11 @@ namespace Elrevia.Data.Explorer
         {
             try
             {
-                BdpConnection con = (BdpConnection) ((TVData) this.treeView.SelectedNode.Parent.Parent.Tag).Connection;
+                BdpConnection con = ((TVData) this.treeView.SelectedNode.Parent.Parent.Tag).Connection;
                 ISQLMetaData metaData = con.GetMetaData();
                 String schemaName = ((TVData) this.treeView.SelectedNode.Tag).Schema;
                 String tableName = ((TVData) this.treeView.SelectedNode.Tag).Name;
-                this.getMetaDataColumn(metaData, schemaName, tableName);
+                this.getShownName(metaData, schemaName, tableName);
 
                 String editTitle = BdpResources.GetString("Explorer.Control.TableDesign") + this.treeView.SelectedNode.Text;
                 this.launchTableDesigner(con, editTitle, tableName);
@@ -2001,7 +1996,7 @@ namespace Elrevia.Data.Explorer
         private void miTableCopy_Click(object sender, EventArgs e)
         {
             CopiedTableName = this.treeView.SelectedNode.Text;
-            connCopyTable = (BdpConnection) ((TVData) this.treeView.SelectedNode.Parent.Parent.Tag).Connection;
+            connCopyTable = ((TVData) this.treeView.SelectedNode.Parent.Parent.Tag).Connection;
             menuItemCopy.Enabled = false;
             menuItemPaste.Enabled = true;
         }
@@ -2024,7 +2019,7 @@ namespace Elrevia.Data.Explorer
             String destinationTable = promptForTableName();
             if (destinationTable.Length == 0)
                 return;
-            BdpConnection conDest = (BdpConnection) ((TVData) this.treeView.SelectedNode.Parent.Parent.Tag).Connection;
+            BdpConnection conDest = ((TVData) this.treeView.SelectedNode.Parent.Parent.Tag).Connection;
             try
             {
                 BdpCommand command = new BdpCommand();
@@ -2097,7 +2092,7 @@ namespace Elrevia.Data.Explorer
             BdpConnection connection = null;
             if (node.Parent != null)
             {
-                connection = (BdpConnection) ((TVData) node.Parent.Tag).Connection;
+                connection = ((TVData) node.Parent.Tag).Connection;
                 opened = connection.State == ConnectionState.Open;
                 if (!opened)
                 {
@@ -2125,14 +2120,14 @@ namespace Elrevia.Data.Explorer
         {
             // True only when the nearest provider node at or above the given node is a Dbx
             // provider. False when there is none, as for a root node.
-            Boolean c = false;
+            Boolean custom = false;
             TreeNode tn = node;            
             while (tn != null)
             {
                 TVData tagdata = (TVData)tn.Tag;
                 if ((tagdata != null) && ((tagdata.DataType == TVNodeType.DbxProviderRoot) || (tagdata.DataType == TVNodeType.ProviderRoot)))
                 {
-                    c = (tagdata.DataType == TVNodeType.DbxProviderRoot);
+                    custom = (tagdata.DataType == TVNodeType.DbxProviderRoot);
                     tn = null;
                 }
                 else
@@ -2140,7 +2135,7 @@ namespace Elrevia.Data.Explorer
                     tn = tn.Parent;
                 }
             }
-            return c;
+            return custom;
         }
 
         /// <summary>
@@ -2149,9 +2144,8 @@ namespace Elrevia.Data.Explorer
         /// </summary>
         private Boolean findProviderAndConnection(TreeNode node)
         {
-            BdpConnection connection = null;
             Boolean opened = false;
-            connection = findProviderAndConnection(node,out opened);
+            BdpConnection connection = findProviderAndConnection(node,out opened);
             Boolean found = connection != null;
             if (found)
             {
@@ -2183,7 +2177,7 @@ namespace Elrevia.Data.Explorer
             {
                 if (treeView.SelectedNode.Tag != null)
                 {
-                    BdpConnection conn = (BdpConnection) ((TVData) treeView.SelectedNode.Tag).Connection;
+                    BdpConnection conn = ((TVData) treeView.SelectedNode.Tag).Connection;
                     miConnectionClose.Enabled = (conn != null) && (conn.State == ConnectionState.Open);
                     Boolean found = findProviderAndConnection(treeView.SelectedNode);
                     menuItemCopy.Enabled = found;
