@@ -779,7 +779,7 @@ namespace Elrevia.Data.Explorer
                 if (custom)
                 {
                     // The dialog edits the manager's own connection string object in place.
-                    dlg = new EditConnectionDlg((BdpConnectionString)mgr.GetBdpConnectionString(name));
+                    dlg = new EditConnectionDlg(mgr.GetBdpConnectionString(name));
                 }
                 else
                 {

@@ -61,12 +61,12 @@ namespace Elrevia.Data.Explorer
 		/// </summary>
 		public void CloseOpenTabs(string ObjectName)
 		{
-			IDictionaryEnumerator pageArrayItemsCollect = m_pageArray.GetEnumerator();
-			while(pageArrayItemsCollect.MoveNext())
+			IDictionaryEnumerator pages = m_pageArray.GetEnumerator();
+			while(pages.MoveNext())
 			{
-                if (pageArrayItemsCollect.Value != null && 
-					pageArrayItemsCollect.Value.ToString() == ObjectName)
-					((TabPage)(pageArrayItemsCollect.Key)).Dispose();
+                if (pages.Value != null && 
+					pages.Value.ToString() == ObjectName)
+					((TabPage)(pages.Key)).Dispose();
 			}
 		}
 
@@ -77,23 +77,23 @@ namespace Elrevia.Data.Explorer
 		/// </summary>
 		public void PageNameChanged(string PageName, string ObjectName)
 		{
-			IDictionaryEnumerator pageArrayItemsCollect = m_pageArray.GetEnumerator();
-			object NullKey = null;
-			while(pageArrayItemsCollect.MoveNext())
+			IDictionaryEnumerator pages = m_pageArray.GetEnumerator();
+			object pageKey = null;
+			while(pages.MoveNext())
 			{
-                if (pageArrayItemsCollect.Value != null && 
-					pageArrayItemsCollect.Value.ToString() == "" &&
-					((TabPage)pageArrayItemsCollect.Key).Text == PageName)
+                if (pages.Value != null && 
+					pages.Value.ToString() == "" &&
+					((TabPage)pages.Key).Text == PageName)
 				{
-					NullKey = pageArrayItemsCollect.Key;
-					m_pageArray.Remove(pageArrayItemsCollect.Key);
+					pageKey = pages.Key;
+					m_pageArray.Remove(pages.Key);
 					break;
 				}
 			}
-			// NullKey stays null when nothing matched. Hashtable.Add would throw on a null key.
-			if (NullKey != null)
+			// pageKey stays null when nothing matched. Hashtable.Add would throw on a null key.
+			if (pageKey != null)
 			{
-				m_pageArray.Add(NullKey, ObjectName);
+				m_pageArray.Add(pageKey, ObjectName);
 			}
 		}
 

@@ -92,7 +92,7 @@ namespace Elrevia.Data.Explorer
 						";LoginPrompt=" + 
 						connectionItem.NameValues["LoginPrompt"] +
 						"; TRANSISOLATION=" +
-						connectionItem.NameValues[" TRANSISOLATION"] +
+						connectionItem.NameValues[DriversCollection._TransIsolation] +
 						";";
 			// Optional settings are appended only when present and non-empty. Decimal Separator
 			// comes last and has no trailing semicolon.
