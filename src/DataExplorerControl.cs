@@ -1441,7 +1441,7 @@ namespace Elrevia.Data.Explorer
                 BdpConnection con = ((TVData)parentNode.Parent.Tag).Connection;
                 this.openConnection(con);
                 ISQLMetaData metaData = con.GetMetaData();
-                DataTable procedures = con.GetMetaData().GetProcedures("", procType);
+                DataTable procedures = metaData.GetProcedures("", procType);
                 parentNode.Nodes.Clear();
 
                 foreach (DataRow row in procedures.Rows)
